@@ -1,0 +1,145 @@
+using UnityEngine;
+
+[System.Serializable]
+public class CuentaAtras : MonoBehaviour 
+{
+	float elapsedTime;
+	WaypointsCar[] listWaypointsCar;
+	public Texture  amarillo;
+	public Texture  verde;
+	public Texture  rojo;
+	
+	public float scalex2=0.3f;
+	public float scaley2=0.4f;
+	public float scalex3=0.52f;
+	public float scaley3=0.39f;
+	
+	float posx2 = 0.4f;
+	float posx3 = 0.48f;
+	bool paso0=false;
+	bool paso1=false;
+	bool paso2=false;
+	bool paso3=false;
+	public AudioSource pitido1;
+	
+	/// <summary>
+	/// Places the signal at viewport-style coordinates x 0.4, y 0.7, assuming it is drawn as a
+	/// GUITexture.
+	/// </summary>
+	public virtual void Start(){
+		
+		float  initialX = 0.4f;
+		Vector3 position = transform.position;
+		position.x=initialX;
+		transform.position = position;
+		float  initialY = 0.7f;
+		position = transform.position;
+		position.y=initialY;
+		transform.position = position;
+	}
+	
+	public virtual void Update()
+	{
+		
+		// The timer starts at zero, so each stage below is reached on the first frame after its
+		// second begins.
+		elapsedTime += Time.deltaTime;
+		
+		
+		if ( (elapsedTime < 1) && (elapsedTime > 0)){
+			// Each pasoN flag makes its stage run once, even though its time window spans many
+			// frames.
+			if(!paso0){
+				//Change image
+				float  initialX = 0.2f;
+				Vector3 scale = transform.localScale;
+				scale.x=initialX;
+				transform.localScale = scale;
+				float  initialY = 0.34f;
+				scale = transform.localScale;
+				scale.y=initialY;
+				transform.localScale = scale;
+				// Stage 0 uses fixed red sizing; the later stages use the public scalex/scaley
+				// fields so they can be tuned in the Inspector.
+				this.guiTexture.texture= rojo;
+				pitido1.Play();
+				paso0=true;
+			}
+		}
+		else if( (elapsedTime > 1) && (elapsedTime < 2)) {
+			if(!paso1){
+				//Change image
+				pitido1.Play();
+				paso1=true;
+				this.guiTexture.texture= amarillo;
+				float  initialX = scalex2;
+				Vector3 scale = transform.localScale;
+				scale.x=initialX;
+				transform.localScale = scale;
+				float  initialY = scaley2;
+				scale = transform.localScale;
+				scale.y=initialY;
+				transform.localScale = scale;
+				float  positionGui = posx2;
+				Vector3 position = transform.position;
+				position.x=positionGui;
+				transform.position = position;
+			}
+			
+		}
+		else if( (elapsedTime > 2) && (elapsedTime < 3)) {
+			if(!paso2){
+				//Change image
+				pitido1.Play();
+				paso2=true;
+				this.guiTexture.texture= verde;
+				float  initialX = scalex3;
+				Vector3 scale = transform.localScale;
+				scale.x=initialX;
+				transform.localScale = scale;
+				float  initialY = scaley3;
+				scale = transform.localScale;
+				scale.y=initialY;
+				transform.localScale = scale;
+				float  positionGui = posx3;
+				Vector3 position = transform.position;
+				position.x=positionGui;
+				transform.position = position;
+			}
+			
+		}
+		else if((elapsedTime > 3) && (elapsedTime < 3.5f)){
+			// Only the texture change is guarded here, so from 3 to 3.5 seconds the beep restarts
+			// every frame at a louder, higher pitch.
+			if(!paso3){
+				paso3=true;
+				//Change image
+				this.guiTexture.texture= verde;
+			}
+			pitido1.volume=3;
+            pitido1.pitch=2;
+            pitido1.Play();
+		}
+		else if (elapsedTime > 3.5f ){
+			// Cars are released before the object is destroyed, because Destroy ends this script's
+			// updates.
+			OpenFlags();
+			GameObject.Destroy(this.gameObject);
+            
+		}
+	}
+	
+	public virtual void OpenFlags()
+         {
+			 GameObject[] listCars;
+             listCars = GameObject.FindGameObjectsWithTag("enemy");
+             listWaypointsCar = new WaypointsCar[listCars.Length];
+             for(int i = 0 ; i < listCars.Length ; i++)
+                 ((WaypointsCar)listCars[i].GetComponent(typeof(WaypointsCar))).Openflag();
+             // Needs the car tagged "Player" by InitPlayer to already exist when the countdown
+             // ends.
+             GameObject carGO = GameObject.FindGameObjectWithTag("Player");
+             ((Car)carGO.GetComponent(typeof(Car))).Openflag();
+         }
+	
+}
