@@ -10,6 +10,7 @@ using System.Collections;
 	/// num_vueltas at 2, so later entries match this value and cannot finish the race again.
 	/// </summary>
 	private int numVuAnt = -1;
+	private int numWaypointsAnt = 0;
 	private bool finish = false;
 	private GameObject cam;
 	private GameObject car;
@@ -49,12 +50,14 @@ using System.Collections;
 	
 	public void OnTriggerEnter(Collider other){
 
-		// total_waypoints > 0 keeps the crossing at the start line from counting as a lap.
-		if(other.gameObject.transform.parent.tag == "Player" && other.gameObject.transform.parent.GetComponent<WaypointsCar>().total_waypoints > 0){
+		// Waypoints passed since the last counted crossing keep the crossing at the start line, and the
+		// other colliders of a car that already crossed, from counting as a lap.
+		if(other.gameObject.transform.parent.tag == "Player" && other.gameObject.transform.parent.GetComponent<WaypointsCar>().total_waypoints > numWaypointsAnt){
 			int vuelta = other.gameObject.transform.parent.GetComponent<WaypointsCar>().num_vueltas;
 			var waypoint = other.gameObject.transform.parent.GetComponent<WaypointsCar>().position;
 			if(vuelta != numVuAnt){
 				numVuAnt = vuelta;
+				numWaypointsAnt = other.gameObject.transform.parent.GetComponent<WaypointsCar>().total_waypoints;
 				vuelta++;
 				// This is reached when the stored count was 2, which is the third counted
 				// crossing.
@@ -115,18 +118,18 @@ using System.Collections;
 		if(position == 1){	//if adversaries were defeated
 			Instantiate(winnerIndicator, new Vector3(0, 0, 400), Quaternion.identity);
 			// Circuit 6 ends a level. For example, level 0 and circuit 6 unlock "level1" and
-			// "1.7". Level 0 and circuit 2 unlock "0.3".
+			// "1.1". Level 0 and circuit 2 unlock "0.3".
 			if(PlayerPrefs.GetInt("actualCircuit", 1) == 6){
 				Debug.Log("Nuevo nivel desbloqueado");
 				PlayerPrefs.SetInt("level" + (PlayerPrefs.GetInt("actualLevel", 0) + 1), 1);	//increment high levels by 1
-				PlayerPrefs.SetInt((PlayerPrefs.GetInt("actualLevel", 0) + 1)+"."+(PlayerPrefs.GetInt("actualCircuit", 1) + 1), 1);
+				PlayerPrefs.SetInt((PlayerPrefs.GetInt("actualLevel", 0) + 1)+".1", 1);
 			}else{
 				PlayerPrefs.SetInt((PlayerPrefs.GetInt("actualLevel", 0))+"."+(PlayerPrefs.GetInt("actualCircuit", 1) + 1), 1);
 			}
 		}else{ //if adversaries won
 			Instantiate(looserIndicator, new Vector3(0, 0, 400), Quaternion.identity);
-			// "th" is used for every position, so 2 shows as "2th".
-			GameObject.Find("Info").guiText.text = position +"th";
+			// 2 and 3 have their own endings: "2nd", "3rd", then "4th".
+			GameObject.Find("Info").guiText.text = position + (position == 2 ? "nd" : position == 3 ? "rd" : "th");
 		}
 		
 	}

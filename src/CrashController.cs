@@ -24,7 +24,7 @@ using UnityEngine;
 		}
 	}
 
-	public void Main () {
+	public void Start () {
 		sound = transform.root.GetComponent<SoundController>();
 		car = transform.GetComponent<Car>();
 	}

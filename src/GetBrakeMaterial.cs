@@ -3,7 +3,8 @@ using UnityEngine;
 [System.Serializable] public class GetBrakeMaterial : MonoBehaviour
 {
 	public void GetFromParent () {
-		// Shares the root Car's brakeLights material, since parent.root is the same as root.
-		renderer.material = transform.parent.root.GetComponent<Car>().brakeLights;
+		// Shares its car's brakeLights material. The lights sit at "Body/Lights", so the car is the
+		// parent's parent; an enemy's root is the object that holds all the enemies.
+		renderer.material = transform.parent.parent.GetComponent<Car>().brakeLights;
 	}
 }
