@@ -146,17 +146,17 @@ public static class Race
 		Scene.Step(0.02f);
 		car = GameObject.FindGameObjectWithTag("Player");
 		GameObject countdown = GameObject.Find("Countdown");
+		GameObject[] enemies = GameObject.FindGameObjectsWithTag("enemy");
 		if (Show("spawned", car?.name))
 		{
 			Debug.Log($"at {car.transform.position}, tag {car.tag}, maximumTurn {car.GetComponent<Car>().maximumTurn}, lights {Lights(car)}");
-			foreach (GameObject enemy in GameObject.FindGameObjectsWithTag("enemy"))
+			foreach (GameObject enemy in enemies)
 				Debug.Log($"enemy {enemy.name}: lights {Lights(enemy)}");
 		}
 		Show("countdown", countdown == null ? "gone, cars released" : countdown.GetComponent<GUITexture>().texture?.name);
 		Show("GuiTurns", GameObject.Find("GuiTurns").guiText.text);
 		int? place = car?.GetComponent<WaypointsCar>().position;
 		Show("place", place > 0 ? place.ToString() : null);
-		GameObject[] enemies = GameObject.FindGameObjectsWithTag("enemy");
 		for (int i = 0; i < enemies.Length; i++)
 			Show($"enemy {i} laps", $"{enemies[i].GetComponent<WaypointsCar>().num_vueltas}, drag {enemies[i].rigidbody.drag}");
 		if (Show("finish", (GameObject.Find("Winner(Clone)") ?? GameObject.Find("Looser(Clone)"))?.name))
