@@ -109,16 +109,15 @@ public class CuentaAtras : MonoBehaviour
 			
 		}
 		else if((elapsedTime > 3) && (elapsedTime < 3.5f)){
-			// Only the texture change is guarded here, so from 3 to 3.5 seconds the beep restarts
-			// every frame at a louder, higher pitch.
+			// The louder, higher beep plays once, from 3 to 3.5 seconds.
 			if(!paso3){
 				paso3=true;
 				//Change image
 				this.guiTexture.texture= verde;
+				pitido1.volume=3;
+				pitido1.pitch=2;
+				pitido1.Play();
 			}
-			pitido1.volume=3;
-            pitido1.pitch=2;
-            pitido1.Play();
 		}
 		else if (elapsedTime > 3.5f ){
 			// Cars are released before the object is destroyed, because Destroy ends this script's
