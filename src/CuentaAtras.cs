@@ -134,11 +134,11 @@ public class CuentaAtras : MonoBehaviour
              listCars = GameObject.FindGameObjectsWithTag("enemy");
              listWaypointsCar = new WaypointsCar[listCars.Length];
              for(int i = 0 ; i < listCars.Length ; i++)
-                 ((WaypointsCar)listCars[i].GetComponent(typeof(WaypointsCar))).Openflag();
+                 listCars[i].GetComponent<WaypointsCar>().Openflag();
              // Needs the car tagged "Player" by InitPlayer to already exist when the countdown
              // ends.
              GameObject carGO = GameObject.FindGameObjectWithTag("Player");
-             ((Car)carGO.GetComponent(typeof(Car))).Openflag();
+             carGO.GetComponent<Car>().Openflag();
          }
 	
 }

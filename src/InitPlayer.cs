@@ -21,7 +21,7 @@ public class InitPlayer : MonoBehaviour
 			//ponemos su tag en player
 	        car.transform.tag= "Player";
 			//ponemos como máximo giro 20, aunque no nos va a pasar nada, ya que no pasamos por ningún charco de aceite, sólo queremos usar el script Car.cs
-	        ((Car)car.GetComponent(typeof(Car))).maximumTurn=20;
+	        car.GetComponent<Car>().maximumTurn=20;
 			//seteamos las luces de freno
 	        SetMaterial(car, Resources.Load("Material/"+carName+"/m3") as Material);        
       	}
@@ -54,7 +54,7 @@ public class InitPlayer : MonoBehaviour
         }
       public virtual void SetMaterial(GameObject car, Material mat)
         {
-            ((Car)car.GetComponent(typeof(Car))).brakeLights = mat;
-            ((GetBrakeMaterial)car.transform.Find("Body/Lights").GetComponent(typeof(GetBrakeMaterial))).GetFromParent();
+            car.GetComponent<Car>().brakeLights = mat;
+            car.transform.Find("Body/Lights").GetComponent<GetBrakeMaterial>().GetFromParent();
         }
 }

@@ -61,8 +61,7 @@ namespace UnityEngine
 			return component;
 		}
 
-		public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
-		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
+		public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 		public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		public GUIText guiText => GetComponent<GUIText>();
 
@@ -84,7 +83,6 @@ namespace UnityEngine
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
 		public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public GUIText guiText => GetComponent<GUIText>();
 		public GUITexture guiTexture => GetComponent<GUITexture>();
 		public Renderer renderer => GetComponent<Renderer>();
