@@ -54,7 +54,7 @@ using System.Collections;
 		// other colliders of a car that already crossed, from counting as a lap.
 		if(other.gameObject.transform.parent.tag == "Player" && other.gameObject.transform.parent.GetComponent<WaypointsCar>().total_waypoints > numWaypointsAnt){
 			int vuelta = other.gameObject.transform.parent.GetComponent<WaypointsCar>().num_vueltas;
-			var waypoint = other.gameObject.transform.parent.GetComponent<WaypointsCar>().position;
+			var position = other.gameObject.transform.parent.GetComponent<WaypointsCar>().position;
 			if(vuelta != numVuAnt){
 				numVuAnt = vuelta;
 				numWaypointsAnt = other.gameObject.transform.parent.GetComponent<WaypointsCar>().total_waypoints;
@@ -63,7 +63,7 @@ using System.Collections;
 				// crossing.
 				if(vuelta == 3){
 					Finish();
-					UnlockContent(waypoint);
+					UnlockContent(position);
 					StartCoroutine(GoCircuitSelectionMenu(3));
 				}else{
 					other.gameObject.transform.parent.GetComponent<WaypointsCar>().num_vueltas = vuelta;
