@@ -28,13 +28,11 @@ public class CuentaAtras : MonoBehaviour
 	/// </summary>
 	public virtual void Start(){
 		
-		float  initialX = 0.4f;
 		Vector3 position = transform.position;
-		position.x=initialX;
+		position.x=0.4f;
 		transform.position = position;
-		float  initialY = 0.7f;
 		position = transform.position;
-		position.y=initialY;
+		position.y=0.7f;
 		transform.position = position;
 	}
 	
@@ -51,13 +49,11 @@ public class CuentaAtras : MonoBehaviour
 			// frames.
 			if(!paso0){
 				//Change image
-				float  initialX = 0.2f;
 				Vector3 scale = transform.localScale;
-				scale.x=initialX;
+				scale.x=0.2f;
 				transform.localScale = scale;
-				float  initialY = 0.34f;
 				scale = transform.localScale;
-				scale.y=initialY;
+				scale.y=0.34f;
 				transform.localScale = scale;
 				// Stage 0 uses fixed red sizing; the later stages use the public scalex/scaley
 				// fields so they can be tuned in the Inspector.
@@ -72,17 +68,14 @@ public class CuentaAtras : MonoBehaviour
 				pitido1.Play();
 				paso1=true;
 				this.guiTexture.texture= amarillo;
-				float  initialX = scalex2;
 				Vector3 scale = transform.localScale;
-				scale.x=initialX;
+				scale.x=scalex2;
 				transform.localScale = scale;
-				float  initialY = scaley2;
 				scale = transform.localScale;
-				scale.y=initialY;
+				scale.y=scaley2;
 				transform.localScale = scale;
-				float  positionGui = posx2;
 				Vector3 position = transform.position;
-				position.x=positionGui;
+				position.x=posx2;
 				transform.position = position;
 			}
 			
@@ -93,17 +86,14 @@ public class CuentaAtras : MonoBehaviour
 				pitido1.Play();
 				paso2=true;
 				this.guiTexture.texture= verde;
-				float  initialX = scalex3;
 				Vector3 scale = transform.localScale;
-				scale.x=initialX;
+				scale.x=scalex3;
 				transform.localScale = scale;
-				float  initialY = scaley3;
 				scale = transform.localScale;
-				scale.y=initialY;
+				scale.y=scaley3;
 				transform.localScale = scale;
-				float  positionGui = posx3;
 				Vector3 position = transform.position;
-				position.x=positionGui;
+				position.x=posx3;
 				transform.position = position;
 			}
 			
